@@ -984,6 +984,16 @@ namespace CYLEDEX
         int m_iHResult = -1;
         DateTime m_dtLastUpdated = DateTime.MinValue;
 
+        /// <summary>
+        /// Status codes a workstation reports.
+        /// </summary>
+        public static class Value
+        {
+            // Reported when a workstation session opens. Nothing in these files fixes its number;
+            // 0 (S_OK) is chosen here: a started agent reports no error.
+            public const int AGENT_STARTED = 0;
+        }
+
         public WorkstationReportedStatus()
         {}
 

@@ -430,7 +430,7 @@ namespace CYLEDEX
                         {
                             if (Errors.HasFailed(Parameters.VerifyGuid(ref szwLogonName)))
                             {
-                                hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                                hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                                 break;
                             }
                             // The machine GUID serves both as the logon name and as the registry
@@ -461,7 +461,7 @@ namespace CYLEDEX
 
         /// <summary>
         /// Maps the URL scheme to a binding kind. Only "net.tcp" and "http" are known. Anything
-        /// else, including "https", gives NONE, which _CreateBinding rejects.
+        /// else, including "https", gives Unknown, which _CreateBinding rejects.
         /// </summary>
         private ConnectionBinding _GetServiceBinding (Uri serviceAddress)
         {
@@ -470,16 +470,16 @@ namespace CYLEDEX
                 switch (serviceAddress.Scheme.Trim().ToLower())
                 {
                     case "net.tcp":
-                        return ConnectionBinding.NET_TCP;
+                        return ConnectionBinding.NetTcp;
                     case "http":
-                        return ConnectionBinding.HTTP;
+                        return ConnectionBinding.Http;
                 }
             }
             catch (Exception except)
             {
                 Errors.ParseException(except, MethodInfo.GetCurrentMethod());
             }
-            return ConnectionBinding.NONE;
+            return ConnectionBinding.Unknown;
         }
         
         /// <summary>
@@ -492,7 +492,7 @@ namespace CYLEDEX
             System.ServiceModel.Channels.Binding sb = null;
             switch (serviceBindingType)
             {
-                case ConnectionBinding.HTTP:
+                case ConnectionBinding.Http:
                     sb = new WSHttpBinding();
                     var wsb = ((WSHttpBinding)sb);
                     wsb.MaxBufferPoolSize = Int32.MaxValue;
@@ -549,7 +549,7 @@ namespace CYLEDEX
                     }
                     // Returns the custom binding; sb and wsb only serve to build it.
                     return sbc;
-                case ConnectionBinding.NET_TCP:
+                case ConnectionBinding.NetTcp:
                     // NetTcpBinding already encodes in binary, so no encoder swap and no clock
                     // skew change is made here. Its timeouts stay at the library defaults.
                     sb = new NetTcpBinding();
@@ -565,7 +565,7 @@ namespace CYLEDEX
                     tcpb.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
                     return sb;
             }
-            // Reached for NONE, which _GetServiceBinding returns for any scheme it does not know.
+            // Reached for Unknown, which _GetServiceBinding returns for any scheme it does not know.
             throw new ConfigurationErrorsException("Unsupported protocol"); 
         }
 
@@ -645,7 +645,7 @@ namespace CYLEDEX
                     // address chooses the binding.
                     var serviceBindingType = _GetServiceBinding(serviceAddress);
                     Tracer.Message(string.Format("serviceBindingType = {0}", serviceBindingType));
-                    if (ConnectionBinding.HTTP == serviceBindingType)
+                    if (ConnectionBinding.Http == serviceBindingType)
                     {
                         serviceAddress = new Uri(szServerURL + "/binary", UriKind.Absolute);
                         urlEndpoint = new EndpointAddress(serviceAddress, serviceIdentity, new AddressHeaderCollection());
@@ -662,7 +662,7 @@ namespace CYLEDEX
                         // a fresh one, like any other call.
                         hr = _Try(() => m_CYLEDEXServerConnection.Ping());
                         if (unchecked((int)0x8000401D) == hr
-                            && ConnectionBinding.NET_TCP == serviceBindingType
+                            && ConnectionBinding.NetTcp == serviceBindingType
                             && Errors.HasFailed(Parameters.VerifyStringValue(szwURL))
                             && Errors.Succeeded(_GetServerURL(true /* try export endpoints */, out szServerURL)))
                         {
@@ -798,7 +798,7 @@ namespace CYLEDEX
                     }
                     // Set before _EstablishChannel so that _Try, through _IsKnownFault, already
                     // treats the first call according to the role.
-                    m_ConnectionRole = bAdminSession ? ConnectionRole.LogonIdentified : ConnectionRole.Workstation;
+                    m_ConnectionRole = bAdminSession ? ConnectionRole.Admin : ConnectionRole.Workstation;
                     hr.Value = _EstablishChannel(szwLogonName, szwLogonPassword, bAdminSession, szwURL);
                     // Only the code traced as "not managed anymore" removes the stored
                     // credentials, and only in workstation sessions. An admin logon never touches
@@ -976,7 +976,7 @@ namespace CYLEDEX
                 // fails before reaching the server.
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1056,7 +1056,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1097,7 +1097,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1138,7 +1138,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1179,7 +1179,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1220,7 +1220,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1261,7 +1261,7 @@ namespace CYLEDEX
                 RecoveryPassword = null;
                 if (null == RecoverWSID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1297,7 +1297,7 @@ namespace CYLEDEX
                 RecoveryPassword = null;
                 if (null == RecoverUserID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1330,7 +1330,7 @@ namespace CYLEDEX
                 if (null == NewWS ||
                     Guid.Empty == NewWS.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1387,7 +1387,7 @@ namespace CYLEDEX
             {
                 if (null == WSIDCol)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 // There is no try here, so a fault rethrown by _Try leaves this method as an
                 // exception.
@@ -1442,7 +1442,7 @@ namespace CYLEDEX
             {
                 if (null == WSID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveWorkstation(WSID));
                 // The same workstation-only local cleanup as in UnregisterWorkstations.
@@ -1466,7 +1466,7 @@ namespace CYLEDEX
                 if (null == ModifiedWS ||
                     Guid.Empty == ModifiedWS.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyWorkstation(ModifiedWS));
                 return hr;
@@ -1487,7 +1487,7 @@ namespace CYLEDEX
                     null == WSGroupID ||
                     WSGroupID.ID.Equals(Guid.Empty))
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AssignWorkstations(WSIDCol, WSGroupID));
                 return hr;
@@ -1529,7 +1529,7 @@ namespace CYLEDEX
                 if (null == WSStatus ||
                     Guid.Empty == WSStatus.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ReportWorkstation(WSStatus));
                 // Unlike the unregister methods, this cleanup runs in any role when the server
@@ -1562,7 +1562,7 @@ namespace CYLEDEX
                 if (null == WSData ||
                     Guid.Empty == WSData.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadWorkstationData(WSData));
                 return hr;
@@ -1583,7 +1583,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1636,7 +1636,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllWorkstationData(WSID));
                 return hr;
@@ -1655,7 +1655,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveWorkstationData(WSDataID));
                 return hr;
@@ -1676,7 +1676,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1708,7 +1708,7 @@ namespace CYLEDEX
                 if (null == WSData ||
                     Guid.Empty == WSData.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadPlainWorkstationData(WSData));
                 return hr;
@@ -1729,7 +1729,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1777,7 +1777,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllPlainWorkstationData(WSID));
                 return hr;
@@ -1796,7 +1796,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemovePlainWorkstationData(WSDataID));
                 return hr;
@@ -1816,7 +1816,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.SetWorkstationLockStatus(WSID, LockStatus));
                 return hr;
@@ -1837,7 +1837,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1869,7 +1869,7 @@ namespace CYLEDEX
                 if (null == NewGroup ||
                     Guid.Empty == NewGroup.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AddGroup(NewGroup));
                 return hr;
@@ -1887,7 +1887,7 @@ namespace CYLEDEX
             {
                 if (null == GroupIDCol)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveGroups(GroupIDCol));
                 return hr;
@@ -1928,7 +1928,7 @@ namespace CYLEDEX
                 if (null == ModifiedGroup ||
                     Guid.Empty == ModifiedGroup.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyGroup(ModifiedGroup));
                 return hr;
@@ -1949,7 +1949,7 @@ namespace CYLEDEX
                 if (null == GID ||
                     Guid.Empty == GID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -1991,7 +1991,7 @@ namespace CYLEDEX
                     Guid.Empty == GroupData.ID ||
                     null == GroupData.Name)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadGroupData(GroupData));
                 return hr;
@@ -2013,7 +2013,7 @@ namespace CYLEDEX
                     Guid.Empty == GroupDataID.ID ||
                     null == GroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2050,7 +2050,7 @@ namespace CYLEDEX
                 if (null == GroupID ||
                     Guid.Empty == GroupID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllGroupData(GroupID));
                 return hr;
@@ -2075,7 +2075,7 @@ namespace CYLEDEX
                     Guid.Empty == GroupDataID.ID ||
                     null == GroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveGroupData(GroupDataID));
                 return hr;
@@ -2101,13 +2101,13 @@ namespace CYLEDEX
                     Guid.Empty == srcGroupDataID.ID ||
                     null == srcGroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 // Both the source item and the target group must be given.
                 if (null == dstGID ||
                     Guid.Empty == dstGID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.CopyGroupData(srcGroupDataID, dstGID));
                 return hr;
@@ -2126,7 +2126,7 @@ namespace CYLEDEX
                 if (null == NewUser ||
                     Guid.Empty == NewUser.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AddUser(NewUser));
                 return hr;
@@ -2145,7 +2145,7 @@ namespace CYLEDEX
                 if (null == ModifiedUser ||
                     Guid.Empty == ModifiedUser.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyUser(ModifiedUser));
                 return hr;
@@ -2166,7 +2166,7 @@ namespace CYLEDEX
                 if (null == UserData ||
                     Guid.Empty == UserData.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadUserData(UserData));
                 return hr;
@@ -2187,7 +2187,7 @@ namespace CYLEDEX
                 if (null == UserDataID ||
                     Guid.Empty == UserDataID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2221,7 +2221,7 @@ namespace CYLEDEX
                 if (null == UID ||
                     Guid.Empty == UID.ID)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2256,7 +2256,7 @@ namespace CYLEDEX
                 MembershipCreateStatus = 0;
                 if (null == NewUser)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2294,7 +2294,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 // There is no try here, so a fault rethrown by _Try leaves this method as an
                 // exception.
@@ -2315,7 +2315,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName || null == ModifiedUser)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyPrivilegedUser(LoginName, ModifiedUser));
                 return hr;
@@ -2337,7 +2337,7 @@ namespace CYLEDEX
                     null == OldPassword ||
                     null == NewPassword)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ChangePasswordPrivilegedUser(LoginName, OldPassword, NewPassword));
                 // Runs only when the logged-on user changed their own password, compared without
@@ -2371,7 +2371,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UnlockPrivilegedUser(LoginName));
                 return hr;
@@ -2462,7 +2462,7 @@ namespace CYLEDEX
                 msiInfo = null;
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2499,7 +2499,7 @@ namespace CYLEDEX
                 if (null == LoginName ||
                     null == Password)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2936,7 +2936,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == PartialName)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {
@@ -2980,7 +2980,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == PartialName)
                 {
-                    return hr.Value = unchecked((int)Errors.E_INVALIDARG);
+                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
                 }
                 try
                 {

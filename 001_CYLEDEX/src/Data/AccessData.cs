@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using CYLEDEX;
-using CYLEDEX.Errors;
 
 
 namespace CYLEDEX.Data

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Text.RegularExpressions;
 using System.Linq;
 using CYLEDEX.Data;
-using CYLEDEX.Errors;
 
 namespace CYLEDEX.XML
 {
