@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+// The tests share one emulated registry, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CYLEDEX.Tests
+{
+    /// <summary>
+    /// Points Mono's emulated registry at a temporary folder of the tests' own before the first
+    /// registry access, and clears the product's keys between tests.
+    /// </summary>
+    public abstract class Sandbox
+    {
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "cyledex-tests-" + Guid.NewGuid().ToString("N"));
+
+        static Sandbox()
+        {
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "registry"));
+        }
+
+        protected Sandbox()
+        {
+            try { Registry.LocalMachine.DeleteSubKeyTree(RegistrySettings.HKLM_DP); }
+            catch (ArgumentException) { }
+        }
+
+        protected static RegistryKey Key(string szPath)
+        {
+            return Registry.LocalMachine.CreateSubKey(szPath);
+        }
+    }
+}
