@@ -202,9 +202,8 @@ namespace CYLEDEX
 		{
 			try
 			{
-				// Writes the field directly, bypassing the Data setter, so DataSize is not updated
-				// here.
-				m_Data = Encoders.GetBytes(szData);
+				// Goes through the Data setter, so DataSize follows the stored bytes.
+				this.Data = Encoders.GetBytes(szData);
 
 				try
 				{
@@ -244,13 +243,13 @@ namespace CYLEDEX
 
 		/// <summary>
 		/// Same contract as SetDataString. Invalid Base64 or a null input gives E_INVALIDARG, and
-		/// DataSize is not updated.
+		/// leaves Data and DataSize as they were.
 		/// </summary>
 		public int SetDataBase64(string szData)
 		{
 			try
 			{
-				m_Data = Convert.FromBase64String(szData);
+				this.Data = Convert.FromBase64String(szData);
 
 				try
 				{
