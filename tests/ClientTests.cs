@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Win32;
 using Xunit;
@@ -15,21 +14,17 @@ namespace CYLEDEX.Tests
         const int E_INVALIDARG = unchecked((int)0x80070057);
         const int E_BADCONFIG = unchecked((int)0x8007064A);
 
-        Client client = new Client();
-        string m_szHostId;
+        Client client;
+
+        // Created here, after Sandbox has moved the registry, not in a field initializer.
+        public ClientTests()
+        {
+            client = new Client();
+        }
 
         public void Dispose()
         {
             client.Dispose();
-            // The client opens the RSA key container named after the host id; drop it again.
-            if (m_szHostId != null)
-            {
-                using (var rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = m_szHostId }))
-                {
-                    rsa.PersistKeyInCsp = false;
-                    rsa.Clear();
-                }
-            }
         }
 
         /// <summary>
@@ -40,9 +35,8 @@ namespace CYLEDEX.Tests
         {
             Guid WSID = Guid.NewGuid();
             Guid HostId = Guid.NewGuid();
-            m_szHostId = HostId.ToString();
             Key(RegistrySettings.HKLM_DPHOST).SetValue("HostId", HostId.ToByteArray());
-            Key(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT).SetValue(WSID.ToString(), Encrypt(new RSACrypt(m_szHostId)));
+            Key(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT).SetValue(WSID.ToString(), Encrypt(new RSACrypt(HostId.ToString())));
             Key(RegistrySettings.HKLM_CYLEDEX_CLIENT).SetValue("Machine", WSID.ToString());
             return WSID;
         }
@@ -77,8 +71,9 @@ namespace CYLEDEX.Tests
         [Fact]
         public void StoredPasswordThatDoesNotDecryptIsRefusedAndRemoved()
         {
-            // Encrypted for a key that is not this host's.
-            Guid WSID = StoreMachinePassword(RSA => new RSACryptoServiceProvider(1024).Encrypt(Encoding.ASCII.GetBytes("machine-password"), false));
+            // Longer than the host's key, so no encryption with it gave this value. (Mono's PKCS#1
+            // decryption lets many wrong values of the right length through.)
+            Guid WSID = StoreMachinePassword(RSA => new byte[200]);
 
             Assert.Equal(E_ACCESSDENIED, client.OpenSession(WSID.ToString(), ""));
             Assert.Null(Key(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT).GetValue(WSID.ToString()));

@@ -9,8 +9,8 @@ using Xunit;
 namespace CYLEDEX.Tests
 {
     /// <summary>
-    /// Points Mono's emulated registry at a temporary folder of the tests' own before the first
-    /// registry access, and clears the product's keys between tests.
+    /// Points Mono's emulated registry and key containers at a temporary folder of the tests' own
+    /// before their first use, and clears the product's keys between tests.
     /// </summary>
     public abstract class Sandbox
     {
@@ -20,6 +20,8 @@ namespace CYLEDEX.Tests
         {
             Directory.CreateDirectory(Folder);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "registry"));
+            // Mono keeps RSA key containers under the configuration folder; keep them here too.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
         }
 
         protected Sandbox()
