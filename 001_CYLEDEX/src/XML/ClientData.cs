@@ -264,18 +264,14 @@ namespace CYLEDEX.XML
                         case ClientData.Defs.VERSION:
                             ParsedClientData.m_MetaData.Add(xmlNode.LocalName, xmlNode.InnerText);
                             break;
+                        // The first Items element holds the groups. The scan goes on, so meta
+                        // elements are read wherever they stand; ImportData writes them last.
                         case ClientData.Defs.ITEMS:
-                            xmlGroupNode = xmlNode;
+                            xmlGroupNode = xmlGroupNode ?? xmlNode;
                             break;
                         default:
                             break;
                     }
-
-                    // The scan stops at the first Items element, so meta elements that come after
-                    // it are not read. ImportData writes meta data last, so a round trip loses the
-                    // meta data whenever groups exist.
-                    if (xmlGroupNode != null)
-                        break;
                 }
 
                 ParseItems(xmlGroupNode, ref ParsedClientData);
