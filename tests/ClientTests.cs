@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Microsoft.Win32;
 using Xunit;
 
 namespace CYLEDEX.Tests
