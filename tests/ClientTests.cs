@@ -72,7 +72,7 @@ namespace CYLEDEX.Tests
         {
             // Longer than the host's key, so no encryption with it gave this value. (Mono's PKCS#1
             // decryption lets many wrong values of the right length through.)
-            Guid WSID = StoreMachinePassword(RSA => new byte[200]);
+            Guid WSID = StoreMachinePassword(RSA => new byte[300]);
 
             Assert.Equal(E_ACCESSDENIED, client.OpenSession(WSID.ToString(), ""));
             Assert.Null(Key(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT).GetValue(WSID.ToString()));

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -54,6 +55,13 @@ namespace CYLEDEX.Tests
             Assert.Equal(Public1, Public2);
             Assert.Equal(Private1, Private2);
             Assert.NotEqual(Public1, Private1);
+
+            // Without a name each pair is new, and no key container is left behind.
+            string szStore = Path.Combine(Folder, ".mono", "keypairs");
+            int iContainers = Directory.GetFiles(szStore).Length;
+            Assert.Equal(0, Crypt.GetRSAKeyPair(null, ref Public2, ref Private2));
+            Assert.NotEqual(Public1, Public2);
+            Assert.Equal(iContainers, Directory.GetFiles(szStore).Length);
         }
 
         [Fact]
@@ -63,6 +71,8 @@ namespace CYLEDEX.Tests
             byte[] Message = Encoding.ASCII.GetBytes("machine-password");
 
             Assert.Equal(Message, Owner.Decrypt(Owner.Encrypt(Message)));
+            // New keys are 2048 bits long: the ciphertext is as long as the modulus.
+            Assert.Equal(256, Owner.Encrypt(Message).Length);
 
             byte[] Signature = null;
             Assert.True(Owner.Sign(Message, ref Signature));

@@ -68,7 +68,7 @@ namespace CYLEDEX
                 privateKey = null;
 
                 // A non-empty szID names a persistent key container, so calls with the same id
-                // return the same pair. Null or empty makes a new random container each time.
+                // return the same pair. Null or empty makes a new pair each time, and keeps none.
                 RSACrypt rsaCrypt = new RSACrypt(szID);
                 // ExportKeyBytes returns null instead of throwing when the key cannot be exported.
                 // The method can then still return 0 with null outputs.

@@ -18,9 +18,9 @@ namespace CYLEDEX
 
         /// <summary>
         /// Every instance of the RSACrypt class defaults to the same default security
-        /// level of 1024-bits.
+        /// level of 2048-bits.
         /// </summary>
-        private const int RSACRYPT_DEFAULT_KEYLENGTH = 1024;
+        private const int RSACRYPT_DEFAULT_KEYLENGTH = 2048;
         /// <summary>
         /// When true, the finalizer deletes the key container from the CSP. When false, a named
         /// container stays on the machine after the object goes away.
@@ -32,7 +32,7 @@ namespace CYLEDEX
         /// Constructor using autoClean
         /// 
         /// Try to create the RSACryptoServiceProvider object using all the defaults.
-        /// This will use a RSA-CSP with a 1024 bit key size and generate a random container
+        /// This will use a RSA-CSP with a 2048 bit key size and generate a random container
         /// name so that we wont be picking up an already generated default key a user may
         /// have laying around on their system
         /// </summary>
@@ -71,6 +71,9 @@ namespace CYLEDEX
                 // If a named container already exists, its stored key is loaded instead of making
                 // a new one.
                 m_rsa = new RSACryptoServiceProvider(RSACRYPT_DEFAULT_KEYLENGTH, cspParams);
+                // Nobody asks for a random name again, so that container is not kept.
+                if (string.IsNullOrEmpty(szContainerName))
+                    m_rsa.PersistKeyInCsp = false;
                 m_bAutoClean = bAutoClean;
             }
             catch (Exception e)
@@ -93,7 +96,7 @@ namespace CYLEDEX
         /// <summary>
         /// Constructor
         /// 
-        /// Create the RSA-CSP with a 1024 bit key size and use the container
+        /// Create the RSA-CSP with a 2048 bit key size and use the container
         /// name specified
         /// </summary>
         /// <param name="szContainerName">Specifies a name for the container of the 
