@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Microsoft.Win32;
 using Xunit;
@@ -42,6 +44,13 @@ namespace CYLEDEX.Tests
             {
                 Tracer.Terminate();
             }
+        }
+
+        [Fact]
+        public void ThrowRethrowsWithTracingOff()
+        {
+            var Error = new InvalidOperationException();
+            Assert.Same(Error, Assert.Throws<InvalidOperationException>(() => Tracer.Throw(MethodBase.GetCurrentMethod(), Error)));
         }
     }
 }

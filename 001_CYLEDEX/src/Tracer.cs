@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 
@@ -77,6 +78,7 @@ namespace CYLEDEX
                             // Flush per line.
                             System.Diagnostics.Trace.AutoFlush = true;
                         }
+                        key.Close();
                     }
                 }
                 catch
@@ -342,14 +344,14 @@ namespace CYLEDEX
         {
             try
             {
-                if (m_szPath == null)	// do not trace if the tracing subsystem is not initialized
-                    return;
-
-                Trace.WriteLine(string.Format("<!>{1} Throwing: {0} (at {2})",
-                    Error.Message, Marshal.GetHRForException(Error),
-                    Method.ReflectedType.Name + "::" + Method.Name));
-                // This closes the frame opened by Enter, as the Exit overloads do.
-                Trace.WriteLine("<<>");
+                if (m_szPath != null)	// do not trace if the tracing subsystem is not initialized
+                {
+                    Trace.WriteLine(string.Format("<!>{1} Throwing: {0} (at {2})",
+                        Error.Message, Marshal.GetHRForException(Error),
+                        Method.ReflectedType.Name + "::" + Method.Name));
+                    // This closes the frame opened by Enter, as the Exit overloads do.
+                    Trace.WriteLine("<<>");
+                }
             }
             catch
             {
@@ -358,7 +360,7 @@ namespace CYLEDEX
 
             // Exceptions must be rethrown; otherwise they get attributed by external
             // code which ruins the entire purpose of the error function.
-            throw Error; // rethrow the error
+            ExceptionDispatchInfo.Capture(Error).Throw(); // rethrow the error, keeping its stack trace
         }
 
         /// <summary>
