@@ -202,8 +202,10 @@ namespace CYLEDEX
                 // Plaintext is never longer than the ciphertext, so a buffer of ciphertext length
                 // is large enough.
                 byte[] buffer = new Byte[bytesDecryptThis.Length];
-                // Only one Read is made, and its count is what becomes the result length.
-                int read = csDecrypt.Read(buffer, 0, buffer.Length);
+                // Read until the stream ends, since one Read may return fewer bytes than are left.
+                int read = 0, count;
+                while ((count = csDecrypt.Read(buffer, read, buffer.Length - read)) > 0)
+                    read += count;
 
                 msDecrypt.Close();
                 csDecrypt.Close();

@@ -299,7 +299,9 @@ namespace CYLEDEX
                         string caption = (string)productKey.GetValue("ProductCaption", subKey);
                         string version = (string)productKey.GetValue("Version", @"(unknown version)");
                         WriteRawString(base.Write, String.Format("Product: {0} {1}\r\n", caption, version));
+                        productKey.Close();
                     }
+                    key.Close();
                 }
                 catch (Exception)
                 {

@@ -257,13 +257,13 @@ namespace CYLEDEX
 
             switch (Exc.Number)
             {
-                case 2:
                 case 229:       // SELECT permission denied - May be due to logon trigger, or logon's fullname expired
                     return unchecked((int)0x80070005);
 
                 case 4060:      // DB not avail
                     return unchecked((int)0x80070002);
                     
+                case 2:         // Server not found or not accessible
                 case 11001:     // SQL Server does not exist
                     return unchecked((int)0x80070002);
 

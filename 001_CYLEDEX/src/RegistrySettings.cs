@@ -131,7 +131,10 @@ namespace CYLEDEX
             catch { SubRegKey = null; }
 
             if (null != SubRegKey)
+            {
+                SubRegKey.Close();
                 return 0;       // S_OK
+            }
 
             return unchecked((int)0x8000FFFF);  // E_UNEXPECTED
         }

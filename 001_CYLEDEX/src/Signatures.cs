@@ -226,6 +226,7 @@ namespace CYLEDEX
                 Object obj = key.GetValue("CoreRatio", 0);
 
                 bRc = 0 != (int)obj;
+                key.Close();
             }
 
             return bRc;
