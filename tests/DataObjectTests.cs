@@ -53,6 +53,15 @@ namespace CYLEDEX.Tests
         }
 
         [Fact]
+        public void StorageDataIDCopyKeepsNameAndOwner()
+        {
+            var Original = new GroupStorageDataID("Settings", Guid.NewGuid());
+            var Copy = new GroupStorageDataID(Original);
+            Assert.Equal("Settings", Copy.Name);
+            Assert.Equal(Original.ID, Copy.ID);
+        }
+
+        [Fact]
         public void EnumRangeEndIsInclusive()
         {
             var Range = new EnumRange(10, 5);

@@ -36,11 +36,12 @@ namespace CYLEDEX
 		}
 
 		/// <summary>
-		/// Copies only the ID; the Name of the other instance is not carried over.
+		/// Copies both the ID and the Name of the other instance.
 		/// </summary>
 		public StorageDataID(StorageDataID OtherStorageDataID)
 			: base(OtherStorageDataID.ID)
 		{
+			m_szName = OtherStorageDataID.Name;
 		}
 
 		#region Properties
@@ -94,7 +95,7 @@ namespace CYLEDEX
 		}
 
 		/// <summary>
-		/// Unlike the StorageDataID copy constructor, this one keeps both Name and ID.
+		/// Like the StorageDataID copy constructor, this one keeps both Name and ID.
 		/// </summary>
 		public StorageData(StorageDataID SomeStorageDataID) :
 			base(SomeStorageDataID.Name, SomeStorageDataID.ID)
