@@ -671,7 +671,9 @@ namespace CYLEDEX
                             serviceBindingType = _GetServiceBinding(serviceAddress);
                             Tracer.Message(string.Format("serviceBindingType = {0}", serviceBindingType));
                             // The Export address may use another scheme, so the binding is built
-                            // again from the new binding type before opening.
+                            // again from the new binding type before opening. The first factory
+                            // and channel are released before these replace them.
+                            AbortSession();
                             _CreateAndOpenProxy(szwLogonName, szwLogonPassword, _CreateBinding(serviceBindingType), urlEndpoint);
                             hr = _Try(() => m_CYLEDEXServerConnection.Ping());
                         }
@@ -2350,8 +2352,11 @@ namespace CYLEDEX
                     /* attempt to restore the current session with the new password */
                     var bAdminSession = ConnectionRole.Workstation != m_ConnectionRole;
                     // The current endpoint address is reused, so the new session goes to the same
-                    // server without reading the registry.
+                    // server without reading the registry. Over Http it ends in the "/binary" that
+                    // _EstablishChannel adds again, so that is taken off.
                     var szURL = m_CYLEDEXProxy.Endpoint.Address.Uri.OriginalString;
+                    if (ConnectionBinding.Http == _GetServiceBinding(m_CYLEDEXProxy.Endpoint.Address.Uri))
+                        szURL = szURL.Substring(0, szURL.Length - "/binary".Length);
                     // The reconnect result replaces the result of the password change. A reconnect
                     // failure does not undo the change on the server.
                     hr.Value = _EstablishChannel(LoginName, NewPassword, bAdminSession, szURL);
