@@ -493,9 +493,7 @@ namespace CYLEDEX
             catch
             {
                 m_ID = Guid.Empty;
-                // unchecked is required because 0x80070057 exceeds int.MaxValue as a literal; it
-                // becomes a negative int.
-                return unchecked((int)0x80070057);
+                return ErrorCodes.E_INVALIDARG;
             }
         }
 

@@ -114,7 +114,7 @@ namespace CYLEDEX
                     m_LastActivity = DateTime.MinValue;
                     // Not a real timeout. This code is the signal to _Try that the channel was
                     // rebuilt and the call may be repeated.
-                    return unchecked((int)0x800705B4); // ERROR_TIMEOUT
+                    return ErrorCodes.E_TIMEOUT;
                 }
             }
             catch (Exception except)
@@ -170,7 +170,7 @@ namespace CYLEDEX
                         // Any code other than the restore signal means the channel was not
                         // rebuilt, either because it was not judged broken or because rebuilding
                         // threw. That code is returned as it is.
-                        if (unchecked((int)0x800705B4) != hr /* ERROR_TIMEOUT */)
+                        if (ErrorCodes.E_TIMEOUT != hr)
                         {
                             Tracer.Message("Channel is irreparable, giving up");
                             break;
@@ -430,7 +430,7 @@ namespace CYLEDEX
                         {
                             if (Errors.HasFailed(Parameters.VerifyGuid(ref szwLogonName)))
                             {
-                                hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                                hr.Value = ErrorCodes.E_INVALIDARG;
                                 break;
                             }
                             // The machine GUID serves both as the logon name and as the registry
@@ -655,13 +655,13 @@ namespace CYLEDEX
                                         _CreateBinding(serviceBindingType),
                                         urlEndpoint);
                     // Both branches below overwrite this value.
-                    int hr = unchecked((int)0x80004005); // E_FAIL
+                    int hr = ErrorCodes.E_FAIL;
                     if (bAdminSession)
                     {
                         // The first call goes through _Try so that a broken channel is retried on
                         // a fresh one, like any other call.
                         hr = _Try(() => m_CYLEDEXServerConnection.Ping());
-                        if (unchecked((int)0x8000401D) == hr
+                        if (ErrorCodes.E_REMOTE_COMMUNICATION_FAILURE == hr
                             && ConnectionBinding.NetTcp == serviceBindingType
                             && Errors.HasFailed(Parameters.VerifyStringValue(szwURL))
                             && Errors.Succeeded(_GetServerURL(true /* try export endpoints */, out szServerURL)))
@@ -692,15 +692,15 @@ namespace CYLEDEX
                     {
                         // The two codes traced as a lockout still set the heartbeat flag, but the
                         // code itself is returned so the caller sees the lockout.
-                        case unchecked((int)0x80070531):
-                        case unchecked((int)0x80070775):
+                        case ErrorCodes.E_INVALID_WORKSTATION:
+                        case ErrorCodes.E_ACCOUNT_LOCKED_OUT:
                             Tracer.Message("The workstation is locked out.");
                             m_bHeartbeat = true;
                             return hr;
                         // Returned without setting the heartbeat flag. When this code comes back
                         // in the workstation role, OpenSessionEx removes the stored machine
                         // credentials.
-                        case unchecked((int)0x8007078B):
+                        case ErrorCodes.E_CONTEXTEXPIRED:
                             Tracer.Message("The workstation is not managed anymore.");
                             return hr;
                         // S_OK leaves the switch with the heartbeat flag still cleared by
@@ -737,7 +737,7 @@ namespace CYLEDEX
             // Only the S_OK server answer reaches this point with the flag false.
             if (false == m_bHeartbeat)
             {
-                return unchecked((int)0x80004005); /* E_FAIL */
+                return ErrorCodes.E_FAIL;
             }
             if (false == bFailedOpenAndHeartbeat)
             {
@@ -806,7 +806,7 @@ namespace CYLEDEX
                     // credentials, and only in workstation sessions. An admin logon never touches
                     // them.
                     if (Errors.HasFailed(hr) &&
-                        unchecked((int)0x8007078B) == hr &&
+                        ErrorCodes.E_CONTEXTEXPIRED == hr &&
                         ConnectionRole.Workstation == m_ConnectionRole)
                     {
                         // automatically disable the subject workstation
@@ -978,7 +978,7 @@ namespace CYLEDEX
                 // fails before reaching the server.
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1058,7 +1058,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1099,7 +1099,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1140,7 +1140,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1181,7 +1181,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1222,7 +1222,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == EnumerationSpec)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1263,7 +1263,7 @@ namespace CYLEDEX
                 RecoveryPassword = null;
                 if (null == RecoverWSID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1299,7 +1299,7 @@ namespace CYLEDEX
                 RecoveryPassword = null;
                 if (null == RecoverUserID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1332,7 +1332,7 @@ namespace CYLEDEX
                 if (null == NewWS ||
                     Guid.Empty == NewWS.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1345,7 +1345,7 @@ namespace CYLEDEX
 					    Guid.Empty != CurrentMachineID &&
 					    CurrentMachineID != NewWS.ID)
                     {
-                        return hr.Value = unchecked((int)0x800700B7); // ERROR_ALREADY_EXISTS
+                        return hr.Value = ErrorCodes.E_ALREADYEXISTS;
                     }
                     _ref<string> MachinePassword = new _ref<string>();
                     hr.Value = _Try(() => m_CYLEDEXServerConnection.RegisterWorkstation(NewWS, out MachinePassword.Value));
@@ -1389,7 +1389,7 @@ namespace CYLEDEX
             {
                 if (null == WSIDCol)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 // There is no try here, so a fault rethrown by _Try leaves this method as an
                 // exception.
@@ -1444,7 +1444,7 @@ namespace CYLEDEX
             {
                 if (null == WSID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveWorkstation(WSID));
                 // The same workstation-only local cleanup as in UnregisterWorkstations.
@@ -1468,7 +1468,7 @@ namespace CYLEDEX
                 if (null == ModifiedWS ||
                     Guid.Empty == ModifiedWS.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyWorkstation(ModifiedWS));
                 return hr;
@@ -1489,7 +1489,7 @@ namespace CYLEDEX
                     null == WSGroupID ||
                     WSGroupID.ID.Equals(Guid.Empty))
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AssignWorkstations(WSIDCol, WSGroupID));
                 return hr;
@@ -1531,12 +1531,12 @@ namespace CYLEDEX
                 if (null == WSStatus ||
                     Guid.Empty == WSStatus.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ReportWorkstation(WSStatus));
                 // Unlike the unregister methods, this cleanup runs in any role when the server
                 // says the workstation is no longer managed.
-                if (unchecked((int)0x8007078B) == hr)
+                if (ErrorCodes.E_CONTEXTEXPIRED == hr)
                 {
                     Tracer.Message("The workstation was removed by administrator. Cleaning up...");
                     _RemoveMachinePassword(WSStatus.ID.ToString());
@@ -1559,12 +1559,12 @@ namespace CYLEDEX
                 if (ConnectionRole.Workstation == m_ConnectionRole)
                 {
                     Tracer.Message("Not allowed for workstation role");
-                    return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                    return hr.Value = ErrorCodes.E_ACCESSDENIED;
                 }
                 if (null == WSData ||
                     Guid.Empty == WSData.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadWorkstationData(WSData));
                 return hr;
@@ -1585,7 +1585,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1602,12 +1602,12 @@ namespace CYLEDEX
                         if (Errors.HasFailed(hr))
                         {
                             Tracer.Message("Not registered");
-                            return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                            return hr.Value = ErrorCodes.E_ACCESSDENIED;
                         }
                         if (CurrentMachineID != WSDataID.ID)
                         {
                             Tracer.Message("Inconsistent data, aborting!");
-                            return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                            return hr.Value = ErrorCodes.E_ACCESSDENIED;
                         }
                     }
                     _ref<WorkstationStorageData> data =
@@ -1638,7 +1638,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllWorkstationData(WSID));
                 return hr;
@@ -1657,7 +1657,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveWorkstationData(WSDataID));
                 return hr;
@@ -1678,7 +1678,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1710,7 +1710,7 @@ namespace CYLEDEX
                 if (null == WSData ||
                     Guid.Empty == WSData.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadPlainWorkstationData(WSData));
                 return hr;
@@ -1731,7 +1731,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1743,12 +1743,12 @@ namespace CYLEDEX
                         if (Errors.HasFailed(hr))
                         {
                             Tracer.Message("Not registered");
-                            return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                            return hr.Value = ErrorCodes.E_ACCESSDENIED;
                         }
                         if (CurrentMachineID != WSDataID.ID)
                         {
                             Tracer.Message("Inconsistent data, aborting!");
-                            return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                            return hr.Value = ErrorCodes.E_ACCESSDENIED;
                         }
                     }
                     _ref<WorkstationStorageData> data =
@@ -1779,7 +1779,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllPlainWorkstationData(WSID));
                 return hr;
@@ -1798,7 +1798,7 @@ namespace CYLEDEX
                 if (null == WSDataID ||
                     Guid.Empty == WSDataID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemovePlainWorkstationData(WSDataID));
                 return hr;
@@ -1818,7 +1818,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.SetWorkstationLockStatus(WSID, LockStatus));
                 return hr;
@@ -1839,7 +1839,7 @@ namespace CYLEDEX
                 if (null == WSID ||
                     Guid.Empty == WSID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1871,7 +1871,7 @@ namespace CYLEDEX
                 if (null == NewGroup ||
                     Guid.Empty == NewGroup.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AddGroup(NewGroup));
                 return hr;
@@ -1889,7 +1889,7 @@ namespace CYLEDEX
             {
                 if (null == GroupIDCol)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveGroups(GroupIDCol));
                 return hr;
@@ -1930,7 +1930,7 @@ namespace CYLEDEX
                 if (null == ModifiedGroup ||
                     Guid.Empty == ModifiedGroup.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyGroup(ModifiedGroup));
                 return hr;
@@ -1951,7 +1951,7 @@ namespace CYLEDEX
                 if (null == GID ||
                     Guid.Empty == GID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -1985,7 +1985,7 @@ namespace CYLEDEX
                 if (ConnectionRole.Workstation == m_ConnectionRole)
                 {
                     Tracer.Message("Not allowed for workstation role");
-                    return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                    return hr.Value = ErrorCodes.E_ACCESSDENIED;
                 }
                 // Group storage items are addressed by group ID and Name, so a null Name is
                 // rejected locally.
@@ -1993,7 +1993,7 @@ namespace CYLEDEX
                     Guid.Empty == GroupData.ID ||
                     null == GroupData.Name)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadGroupData(GroupData));
                 return hr;
@@ -2015,7 +2015,7 @@ namespace CYLEDEX
                     Guid.Empty == GroupDataID.ID ||
                     null == GroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2047,12 +2047,12 @@ namespace CYLEDEX
                 if (ConnectionRole.Workstation == m_ConnectionRole)
                 {
                     Tracer.Message("Not allowed for workstation role");
-                    return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                    return hr.Value = ErrorCodes.E_ACCESSDENIED;
                 }
                 if (null == GroupID ||
                     Guid.Empty == GroupID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveAllGroupData(GroupID));
                 return hr;
@@ -2071,13 +2071,13 @@ namespace CYLEDEX
                 if (ConnectionRole.Workstation == m_ConnectionRole)
                 {
                     Tracer.Message("Not allowed for workstation role");
-                    return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                    return hr.Value = ErrorCodes.E_ACCESSDENIED;
                 }
                 if (null == GroupDataID ||
                     Guid.Empty == GroupDataID.ID ||
                     null == GroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.RemoveGroupData(GroupDataID));
                 return hr;
@@ -2097,19 +2097,19 @@ namespace CYLEDEX
                 if (ConnectionRole.Workstation == m_ConnectionRole)
                 {
                     Tracer.Message("Not allowed for workstation role");
-                    return hr.Value = unchecked((int)0x80070005); // E_ACCESSDENIED
+                    return hr.Value = ErrorCodes.E_ACCESSDENIED;
                 }
                 if (null == srcGroupDataID ||
                     Guid.Empty == srcGroupDataID.ID ||
                     null == srcGroupDataID.Name)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 // Both the source item and the target group must be given.
                 if (null == dstGID ||
                     Guid.Empty == dstGID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.CopyGroupData(srcGroupDataID, dstGID));
                 return hr;
@@ -2128,7 +2128,7 @@ namespace CYLEDEX
                 if (null == NewUser ||
                     Guid.Empty == NewUser.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.AddUser(NewUser));
                 return hr;
@@ -2147,7 +2147,7 @@ namespace CYLEDEX
                 if (null == ModifiedUser ||
                     Guid.Empty == ModifiedUser.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyUser(ModifiedUser));
                 return hr;
@@ -2168,7 +2168,7 @@ namespace CYLEDEX
                 if (null == UserData ||
                     Guid.Empty == UserData.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UploadUserData(UserData));
                 return hr;
@@ -2189,7 +2189,7 @@ namespace CYLEDEX
                 if (null == UserDataID ||
                     Guid.Empty == UserDataID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2223,7 +2223,7 @@ namespace CYLEDEX
                 if (null == UID ||
                     Guid.Empty == UID.ID)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2258,7 +2258,7 @@ namespace CYLEDEX
                 MembershipCreateStatus = 0;
                 if (null == NewUser)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2296,7 +2296,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 // There is no try here, so a fault rethrown by _Try leaves this method as an
                 // exception.
@@ -2317,7 +2317,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName || null == ModifiedUser)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ModifyPrivilegedUser(LoginName, ModifiedUser));
                 return hr;
@@ -2339,7 +2339,7 @@ namespace CYLEDEX
                     null == OldPassword ||
                     null == NewPassword)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.ChangePasswordPrivilegedUser(LoginName, OldPassword, NewPassword));
                 // Runs only when the logged-on user changed their own password, compared without
@@ -2376,7 +2376,7 @@ namespace CYLEDEX
             {
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 hr.Value = _Try(() => m_CYLEDEXServerConnection.UnlockPrivilegedUser(LoginName));
                 return hr;
@@ -2467,7 +2467,7 @@ namespace CYLEDEX
                 msiInfo = null;
                 if (null == LoginName)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2504,7 +2504,7 @@ namespace CYLEDEX
                 if (null == LoginName ||
                     null == Password)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2941,7 +2941,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == PartialName)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {
@@ -2985,7 +2985,7 @@ namespace CYLEDEX
                 Enumerated = null;
                 if (null == PartialName)
                 {
-                    return hr.Value = unchecked((int)ErrorCodes.E_INVALIDARG);
+                    return hr.Value = ErrorCodes.E_INVALIDARG;
                 }
                 try
                 {

@@ -78,7 +78,7 @@ namespace CYLEDEX
             catch (Exception e)
             {
                 Tracer.Message(System.Reflection.MethodInfo.GetCurrentMethod(), e);
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
             return 0;
         }
@@ -107,7 +107,7 @@ namespace CYLEDEX
             catch (Exception e)
             {
                 Tracer.Message(System.Reflection.MethodInfo.GetCurrentMethod(), e);
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
             return 0;
         }
@@ -132,7 +132,7 @@ namespace CYLEDEX
             {
                 Tracer.Message(System.Reflection.MethodInfo.GetCurrentMethod(), e);
                 algReij.Clear();
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
             return 0;
         }
@@ -175,7 +175,7 @@ namespace CYLEDEX
             {
                 Tracer.Message(System.Reflection.MethodBase.GetCurrentMethod(), e);
                 algReij.Clear();
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
             return 0;
         }
@@ -221,7 +221,7 @@ namespace CYLEDEX
             {
                 Tracer.Message(System.Reflection.MethodBase.GetCurrentMethod(), e);
                 algReij.Clear();
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
             return 0;
         }

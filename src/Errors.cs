@@ -156,10 +156,10 @@ namespace CYLEDEX
 
             /// Cascade Trap
             if (Exc is UriFormatException)
-                return unchecked((int)0x800701E7);
+                return ErrorCodes.E_INVALIDADDRESS;
 
             if (Exc is ConfigurationErrorsException)
-                return unchecked((int)0x8007064A);
+                return ErrorCodes.E_BADCONFIG;
 
             // Each create status gets its own code. Question, answer and both email statuses share
             // one code, and any status not listed gets the default.
@@ -169,14 +169,14 @@ namespace CYLEDEX
                 
                 switch (status)
                 {
-                    case MembershipCreateStatus.InvalidUserName: return unchecked((int)0x80070525);
-                    case MembershipCreateStatus.InvalidPassword: return unchecked((int)0x8007052C);
+                    case MembershipCreateStatus.InvalidUserName: return ErrorCodes.E_NO_SUCH_USER;
+                    case MembershipCreateStatus.InvalidPassword: return ErrorCodes.E_ILL_FORMED_PASSWORD;
                     case MembershipCreateStatus.InvalidQuestion: 
                     case MembershipCreateStatus.InvalidAnswer: 
-                    case MembershipCreateStatus.InvalidEmail: return unchecked((int)0x80070057);
-                    case MembershipCreateStatus.DuplicateUserName: return unchecked((int)0x80070524);
-                    case MembershipCreateStatus.DuplicateEmail: return unchecked((int)0x80070057);
-                    default: return unchecked((int)0x8007054F);
+                    case MembershipCreateStatus.InvalidEmail: return ErrorCodes.E_INVALIDARG;
+                    case MembershipCreateStatus.DuplicateUserName: return ErrorCodes.E_USER_EXISTS;
+                    case MembershipCreateStatus.DuplicateEmail: return ErrorCodes.E_INVALIDARG;
+                    default: return ErrorCodes.E_INTERNAL_ERROR;
                 }
             }
             
@@ -185,17 +185,17 @@ namespace CYLEDEX
             if (Exc is MessageSecurityException && Exc.StackTrace.Contains("SecurityTimestamp.ValidateFreshness"))
             {
                 Tracer.Message("Time skew detected", Marshal.GetHRForException(Exc));
-                return unchecked((int)0x80070576);
+                return ErrorCodes.E_TIMESKEW;
             }
             
             // The WCF types here and in the next tests derive from CommunicationException, so all
             // of them must stay above the CommunicationException mapping further down.
             if (Exc is MessageSecurityException || Exc is SecurityTokenValidationException || Exc is SecurityAccessDeniedException || Exc is SecurityNegotiationException)
-                return unchecked((int)0x80070005);
+                return ErrorCodes.E_ACCESSDENIED;
             
             if (Exc is TimeoutException || Exc is ServerTooBusyException ||
                 Exc is CommunicationObjectFaultedException || Exc is CommunicationObjectAbortedException)
-                return unchecked((int)0x800705B4);
+                return ErrorCodes.E_TIMEOUT;
 
             // These two we do not map and instead preserve the HRESULT sent by the server. This is due to the fact
             // that a fault contract will frequently return application specific HRESULTS, and this is important
@@ -205,7 +205,7 @@ namespace CYLEDEX
 
             // Reached only by communication errors not matched above, and by socket errors.
             if (Exc is CommunicationException || Exc is SocketException)
-                return unchecked((int)0x8000401D);
+                return ErrorCodes.E_REMOTE_COMMUNICATION_FAILURE;
 
             // Any other exception keeps the HRESULT it carries.
             return Marshal.GetHRForException(Exc);
@@ -226,25 +226,25 @@ namespace CYLEDEX
                 case 11:
                     switch (iState)
                     {
-                        case 6: return unchecked((int)0x800700B7);
+                        case 6: return ErrorCodes.E_ALREADYEXISTS;
                         case 11:
-                        case 22: return unchecked((int)0x800710D9);
-                        case 12: return unchecked((int)0x80070002);
-                        case 13: return unchecked((int)0x80070005);
-                        case 21: return unchecked((int)0x80070002);
-                        case 23: return unchecked((int)0x80070055);
-                        case 31: return unchecked((int)0x80070002);
+                        case 22: return ErrorCodes.E_DBERROR;
+                        case 12: return ErrorCodes.E_FILENOTFOUND;
+                        case 13: return ErrorCodes.E_ACCESSDENIED;
+                        case 21: return ErrorCodes.E_FILENOTFOUND;
+                        case 23: return ErrorCodes.E_ALREADYASSIGNED;
+                        case 31: return ErrorCodes.E_FILENOTFOUND;
                     }
                     break;
 
                 case 14:
                     switch (iState)
                     {
-                        case 1: return unchecked((int)0x800700B7);
+                        case 1: return ErrorCodes.E_ALREADYEXISTS;
                     }
                     break;
             }
-            return unchecked((int)0x800710D9);
+            return ErrorCodes.E_DBERROR;
         }
 
         /// <summary>
@@ -258,20 +258,20 @@ namespace CYLEDEX
             switch (Exc.Number)
             {
                 case 229:       // SELECT permission denied - May be due to logon trigger, or logon's fullname expired
-                    return unchecked((int)0x80070005);
+                    return ErrorCodes.E_ACCESSDENIED;
 
                 case 4060:      // DB not avail
-                    return unchecked((int)0x80070002);
+                    return ErrorCodes.E_FILENOTFOUND;
                     
                 case 2:         // Server not found or not accessible
                 case 11001:     // SQL Server does not exist
-                    return unchecked((int)0x80070002);
+                    return ErrorCodes.E_FILENOTFOUND;
 
                 case 18456:     // Login Failed for User
-                    return unchecked((int)0x80070005);
+                    return ErrorCodes.E_ACCESSDENIED;
 
                 case 2627:      // Violation Of Primary Key Constraint (IndexName)
-                    return unchecked((int)0x80070050);
+                    return ErrorCodes.E_FILEEXISTS;
 
                 // For 50000 the number alone says nothing, so state and class pick the code.
                 case 50000:     // Application Raised Custom Error Message
@@ -282,7 +282,7 @@ namespace CYLEDEX
                 case 547:
                 case 2601:      // CREATE UNIQUE INDEX terminated because a duplicate key was found for index ID %d.
                 default:
-                    return unchecked((int)0x8007064F);
+                    return ErrorCodes.E_SQLERROR;
             }
         }
     }

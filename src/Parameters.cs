@@ -26,7 +26,7 @@ namespace CYLEDEX
             catch { }
 
             // Null and unparseable input both end here.
-            return unchecked((int)0x80070057);  // E_INVALIDARG
+            return ErrorCodes.E_INVALIDARG;
         }
 
         /// <summary>
@@ -38,10 +38,10 @@ namespace CYLEDEX
         {
             // Whitespace-only strings pass. Only null and length zero are rejected.
             if (szValue == null)
-                return unchecked((int)0x80070057);  // E_INVALIDARG
+                return ErrorCodes.E_INVALIDARG;
 
             if (szValue.Length == 0)
-                return unchecked((int)0x80070057);  // E_INVALIDARG
+                return ErrorCodes.E_INVALIDARG;
 
             return 0;       // S_OK
         }

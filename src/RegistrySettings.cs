@@ -75,7 +75,7 @@ namespace CYLEDEX
                 return 0;       // S_OK
 
             // Reached only if CreateSubKey returns null without throwing.
-            return unchecked((int)0x8000FFFF);  // E_UNEXPECTED
+            return ErrorCodes.E_UNEXPECTED;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace CYLEDEX
             if (null != NewRegKey)
                 return 0;       // S_OK
 
-            return unchecked((int)0x8000FFFF);  // E_UNEXPECTED
+            return ErrorCodes.E_UNEXPECTED;
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace CYLEDEX
                 return 0;       // S_OK
             }
 
-            return unchecked((int)0x8000FFFF);  // E_UNEXPECTED
+            return ErrorCodes.E_UNEXPECTED;
         }
 
         /// <summary>

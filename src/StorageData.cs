@@ -225,7 +225,7 @@ namespace CYLEDEX
 			catch
 			{
 			}
-			return (unchecked((int)0x80070057));    // E_INVALIDARG
+			return (ErrorCodes.E_INVALIDARG);
 		}
 		/// <summary>
 		/// Returns null instead of throwing when the decode fails.
@@ -270,7 +270,7 @@ namespace CYLEDEX
 			catch
 			{
 			}
-			return (unchecked((int)0x80070057));    // E_INVALIDARG
+			return (ErrorCodes.E_INVALIDARG);
 		}
 		/// <summary>
 		/// Returns null when Data is null, because ToBase64String throws on null.

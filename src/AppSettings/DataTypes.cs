@@ -60,7 +60,7 @@ namespace CYLEDEX.AppSettings
                     };
                 }
                 else
-                    throw new Errors.DPException(-2147024809); // E_INVALIDARG
+                    throw new Errors.DPException(ErrorCodes.E_INVALIDARG);
             }
 
             set
@@ -70,7 +70,7 @@ namespace CYLEDEX.AppSettings
                 if (value.Count() > 0)
                     m_object = value[0].Value;
                 else
-                    throw new Errors.DPException(-2147024809); // E_INVALIDARG
+                    throw new Errors.DPException(ErrorCodes.E_INVALIDARG);
             }
         }
 
@@ -139,7 +139,7 @@ namespace CYLEDEX.AppSettings
                     return REG_SZ;
                 }
                 else
-                    throw new Errors.DPException(-2147024809); // E_INVALIDARG
+                    throw new Errors.DPException(ErrorCodes.E_INVALIDARG);
             }
             // Setting Type puts in a placeholder value of the matching type. XmlSerializer writes
             // Type before Data, so when reading, Type has to arrive first for the Data setter to
@@ -156,7 +156,7 @@ namespace CYLEDEX.AppSettings
                         m_groupsetting.Value = "";
                         break;
                     default:
-                        throw new Errors.DPException(-2147024809); // E_INVALIDARG
+                        throw new Errors.DPException(ErrorCodes.E_INVALIDARG);
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace CYLEDEX.AppSettings
                     m_groupsetting.Value = value.Value;
                 }
                 else
-                    throw new Errors.DPException(-2147024809); // E_INVALIDARG
+                    throw new Errors.DPException(ErrorCodes.E_INVALIDARG);
             }
         }
 

@@ -173,7 +173,7 @@ namespace CYLEDEX.Data
             catch (Exception e)
             {
                 Tracer.Message(System.Reflection.MethodInfo.GetCurrentMethod(), e);
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
 
             return 0;

@@ -53,7 +53,7 @@ namespace CYLEDEX.XML
         public int LoadXml(string xmlClientData)
         {
             if (m_xmlDoc == null)
-                return -2147024809; // E_INVALIDARG
+                return ErrorCodes.E_INVALIDARG;
             try
             {
                 m_xmlDoc.LoadXml(xmlClientData);
@@ -61,7 +61,7 @@ namespace CYLEDEX.XML
             catch (Exception e)
             {
                 Tracer.Message(System.Reflection.MethodInfo.GetCurrentMethod(), e);
-                return -2147418113; // E_UNEXPECTED
+                return ErrorCodes.E_UNEXPECTED;
             }
 
             return 0;
