@@ -202,8 +202,8 @@ namespace CYLEDEX
             try
             {
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\DPHOST", ref key);
-                var value = (byte[])key.GetValue("HostId");
+                RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_DPHOST, ref key);
+                var value = (byte[])key.GetValue(RegistrySettings.HKLM_DPHOST_VAL_HOSTID);
                 if (null != value)
                 {
                     Guid id = new Guid(value);
@@ -240,7 +240,7 @@ namespace CYLEDEX
                 var passwd = Encoding.ASCII.GetBytes(szPassword);
                 var enc = RSA.Encrypt(passwd);
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKey(@"SOFTWARE\NorteNor\CYLEDEX\Client\Crypt", ref key);
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref key);
                 // Written before Machine, so the Machine value only ever names a GUID whose
                 // encrypted password is already stored.
                 key.SetValue(szGuid, enc);
@@ -248,10 +248,10 @@ namespace CYLEDEX
                 // cannot be wiped.
                 Array.Clear(passwd, 0, passwd.Length);
                 RegistryKey key1 = null;
-                RegistrySettings.OpenRegistryKey(@"SOFTWARE\NorteNor\CYLEDEX\Client", ref key1);
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key1);
                 // There is one Machine value per host. Registering again replaces it, and
                 // RegisterWorkstation allows that only for the same GUID.
-                key1.SetValue("Machine", szGuid);
+                key1.SetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE, szGuid);
             }
             catch (Exception except)
             {
@@ -272,8 +272,8 @@ namespace CYLEDEX
             try
             {
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\CYLEDEX\Client", ref key);
-                var szGuid = (string)key.GetValue("Machine");
+                RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key);
+                var szGuid = (string)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE);
                 if (null != szGuid)
                 {
                     MachineID = new Guid(szGuid);
@@ -303,7 +303,7 @@ namespace CYLEDEX
                 }
                 RSACrypt RSA = new RSACrypt(DPHostSecureContainerName, false);
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\CYLEDEX\Client\Crypt", ref key);
+                RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref key);
                 var enc = (byte[])key.GetValue(szGuid);
                 if (null != enc)
                 {
@@ -331,11 +331,11 @@ namespace CYLEDEX
             try
             {
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKey(@"SOFTWARE\NorteNor\CYLEDEX\Client\Crypt", ref key);
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref key);
                 key.DeleteValue(szGuid);
                 RegistryKey key1 = null;
-                RegistrySettings.OpenRegistryKey(@"SOFTWARE\NorteNor\CYLEDEX\Client", ref key1);
-                key1.DeleteValue("Machine");
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key1);
+                key1.DeleteValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE);
             }
             catch (Exception except)
             {
@@ -355,8 +355,8 @@ namespace CYLEDEX
             try
             {
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\CYLEDEX\Client", ref key);
-                szIdentity = (string)key.GetValue("Identity");
+                RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key);
+                szIdentity = (string)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_SERVERDNSIDENTITY);
             }
             catch (Exception except)
             {
@@ -372,31 +372,31 @@ namespace CYLEDEX
             int hr = 0;
             try
             {
-                Tracer.Message(string.Format("Attempting to open {0} for read only access", @"SOFTWARE\NorteNor\CYLEDEX\Client"));
+                Tracer.Message(string.Format("Attempting to open {0} for read only access", RegistrySettings.HKLM_CYLEDEX_CLIENT));
                 RegistryKey key = null;
-                RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\CYLEDEX\Client", ref key);
+                RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key);
                 Tracer.Message("Opened successfully.");
                 // The second GetValue argument is the default used when the value is missing.
-                var Url = (string)key.GetValue("Url", "localhost");
+                var Url = (string)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_URL, "localhost");
                 Tracer.Message(string.Format("Url = {0}", Url));
-                var Service = (string)key.GetValue("Service", "CYLEDEXServer.svc");
+                var Service = (string)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_SERVICE, "CYLEDEXServer.svc");
                 Tracer.Message(string.Format("Service = {0}", Service));
                 // override the next couple of values in case Protocol = net.tcp
                 if (bForceExportProtocol)
                 {
-                    Tracer.Message(string.Format("Attempting to open {0} for read only access", @"SOFTWARE\NorteNor\CYLEDEX\Export"));
+                    Tracer.Message(string.Format("Attempting to open {0} for read only access", RegistrySettings.HKLM_CYLEDEX_EXPORT));
                     // key is replaced here, so every read after this point uses the Export key
                     // when the flag is set.
-                    RegistrySettings.OpenRegistryKeyReadOnly(@"SOFTWARE\NorteNor\CYLEDEX\Export", ref key);
+                    RegistrySettings.OpenRegistryKeyReadOnly(RegistrySettings.HKLM_CYLEDEX_EXPORT, ref key);
                     Tracer.Message("Opened successfully.");
                 }
                 // The cast requires a DWORD value. A Port stored as a string throws
                 // InvalidCastException and the method fails.
-                Int32 Port = (Int32)key.GetValue("Port", 8000);
+                Int32 Port = (Int32)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_PORT, 8000);
                 Tracer.Message(string.Format("Port = {0}", Port));
                 // Trimmed and lowercased so that " HTTP " and "http" both give a scheme that
                 // _GetServiceBinding recognises.
-                var Protocol = ((string)key.GetValue("Protocol", "Http")).Trim().ToLower();
+                var Protocol = ((string)key.GetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_PROTOCOL, "Http")).Trim().ToLower();
                 Tracer.Message(string.Format("Protocol = {0}", Protocol));
                 // No slash follows Service, so a suffix added by the caller, such as "/binary",
                 // attaches directly.
@@ -509,7 +509,7 @@ namespace CYLEDEX
                     wsb.ReceiveTimeout = TimeSpan.FromMinutes(3);
                     // The value is in minutes: 1440 minutes allows 24 hours of clock difference
                     // between client and server, instead of the library default of 5 minutes.
-                    var MaxClockSkew = 1440;
+                    var MaxClockSkew = ClientDefs.MAXCLOCKDIFFERENCE;
                     // WSHttpBinding exposes neither MaxClockSkew nor the encoder, so it is
                     // converted into a CustomBinding whose elements can be changed.
                     var sbc = new CustomBinding(wsb);

@@ -130,10 +130,10 @@ namespace CYLEDEX.XML
             {
                 itemData.Add(xmlItemMetaNode.LocalName, xmlItemMetaNode.InnerText);
             }
-            if (!itemData.Keys.Contains("Name"))
+            if (!itemData.Keys.Contains(ClientData.Defs.NAME))
                 return;
 
-            string szItemName = itemData["Name"];
+            string szItemName = itemData[ClientData.Defs.NAME];
             ParsedGroupData.Items.Add(szItemName, itemData);
         }
 
@@ -163,9 +163,9 @@ namespace CYLEDEX.XML
             }
 
             // A group without Name is skipped. A duplicate group name throws from Add.
-            if (!RootData.Keys.Contains("Name"))
+            if (!RootData.Keys.Contains(ClientData.Defs.NAME))
                 return;
-            string GroupName = RootData["Name"];
+            string GroupName = RootData[ClientData.Defs.NAME];
             GroupData gpData = new GroupData(GroupName);
 
             ParsedData.m_Groups.Add(GroupName,gpData);
@@ -349,12 +349,12 @@ namespace CYLEDEX.XML
                     // A command stored under the name "Command" is treated as raw XML and inserted
                     // as nodes. If it does not parse, it is added again as escaped text in a
                     // Command element.
-                    bool bFreeCommand = ("Command" == szCommandClassName);
+                    bool bFreeCommand = (ClientData.Defs.COMMAND == szCommandClassName);
                     if (bFreeCommand)
                     {
                         try
                         {
-                            if ("Command" == szCommandClassName)
+                            if (ClientData.Defs.COMMAND == szCommandClassName)
                             {
                                 XmlDocumentFragment xd = m_xmlDoc.CreateDocumentFragment();
                                 xd.InnerXml = WGClientData.Commands[szCommandClassName];
