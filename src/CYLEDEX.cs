@@ -688,10 +688,9 @@ namespace CYLEDEX
         }
 
         /// <summary>
-        /// The cast picks the EnumRange overload; Records stays null because the setter ignores
-        /// null.
+        /// Records stays null because the setter ignores null.
         /// </summary>
-        public EnumSpec():this((EnumRange)null, true)
+        public EnumSpec():this(null, true)
         {
         }
 

@@ -489,12 +489,10 @@ namespace CYLEDEX
         /// </summary>
         private System.ServiceModel.Channels.Binding _CreateBinding (ConnectionBinding serviceBindingType)
         {
-            System.ServiceModel.Channels.Binding sb = null;
             switch (serviceBindingType)
             {
                 case ConnectionBinding.Http:
-                    sb = new WSHttpBinding();
-                    var wsb = ((WSHttpBinding)sb);
+                    var wsb = new WSHttpBinding();
                     wsb.MaxBufferPoolSize = Int32.MaxValue;
                     wsb.MaxReceivedMessageSize = Int32.MaxValue;
                     wsb.ReaderQuotas.MaxNameTableCharCount = Int32.MaxValue;
@@ -547,13 +545,12 @@ namespace CYLEDEX
                         bbe.ReaderQuotas.MaxDepth = tbe.ReaderQuotas.MaxDepth;
                         sbc.Elements[index] = bbe;
                     }
-                    // Returns the custom binding; sb and wsb only serve to build it.
+                    // Returns the custom binding; wsb only serves to build it.
                     return sbc;
                 case ConnectionBinding.NetTcp:
                     // NetTcpBinding already encodes in binary, so no encoder swap and no clock
                     // skew change is made here. Its timeouts stay at the library defaults.
-                    sb = new NetTcpBinding();
-                    var tcpb = ((NetTcpBinding)sb);
+                    var tcpb = new NetTcpBinding();
                     tcpb.MaxBufferPoolSize = Int32.MaxValue;
                     tcpb.MaxReceivedMessageSize = Int32.MaxValue;
                     tcpb.ReaderQuotas.MaxNameTableCharCount = Int32.MaxValue;
@@ -563,7 +560,7 @@ namespace CYLEDEX
                     tcpb.ReaderQuotas.MaxDepth = Int32.MaxValue;
                     tcpb.Security.Mode = SecurityMode.Message;
                     tcpb.Security.Message.ClientCredentialType = MessageCredentialType.UserName;
-                    return sb;
+                    return tcpb;
             }
             // Reached for Unknown, which _GetServiceBinding returns for any scheme it does not know.
             throw new ConfigurationErrorsException("Unsupported protocol"); 
@@ -1362,11 +1359,11 @@ namespace CYLEDEX
                             // Drops the reference early; the string itself stays in memory until
                             // it is collected.
                             MachinePassword.Value = null;
-                            Tracer.Message(string.Format("Machine password saved"));
+                            Tracer.Message("Machine password saved");
                         }
                         else
                         {
-                            Tracer.Message(string.Format("Machine password is not saved"));
+                            Tracer.Message("Machine password is not saved");
                         }
                     }
                 }

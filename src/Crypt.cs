@@ -153,14 +153,11 @@ namespace CYLEDEX
                 algReij.Key = Key;
                 algReij.IV = IV;
 
-                byte[] xBuff = null;
-                xBuff = bytesEncryptThis;
-
                 ICryptoTransform enc = algReij.CreateEncryptor(Key, IV);
 
                 MemoryStream msEncrypt = new MemoryStream();
                 CryptoStream csEncrypt = new CryptoStream(msEncrypt, enc, CryptoStreamMode.Write);
-                csEncrypt.Write(xBuff, 0, xBuff.Length);
+                csEncrypt.Write(bytesEncryptThis, 0, bytesEncryptThis.Length);
 
                 // FlushFinalBlock writes the last padded block. Without it the ciphertext would be
                 // short and could not be decrypted.

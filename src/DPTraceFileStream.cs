@@ -308,7 +308,7 @@ namespace CYLEDEX
                     WriteRawString(base.Write, String.Format("Product: {0} {1}\r\n", info.ProductName, info.ProductVersion));
                 }
 
-                WriteRawString(base.Write, String.Format("Installation: NETWORK\r\n"));
+                WriteRawString(base.Write, "Installation: NETWORK\r\n");
 
                 // write the time stamp
                 {

@@ -58,9 +58,7 @@ namespace CYLEDEX
             // throws, "?" is returned, so callers always get a string.
             try
             {
-                Win32Exception colWin32Exception = new Win32Exception(iHResult);
-
-                return colWin32Exception.Message;
+                return new Win32Exception(iHResult).Message;
             }
             catch { }
 

@@ -67,8 +67,7 @@ namespace CYLEDEX
             }
             catch (Exception Exc)
             {
-                int ihr = Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
-                return ihr;
+                return Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
             }
             
             if (null != NewRegKey)
@@ -106,8 +105,7 @@ namespace CYLEDEX
             }
             catch (Exception Exc)
             {
-                int ihr = Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
-                return ihr;
+                return Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
             }
 
             if (null != NewRegKey)
@@ -151,8 +149,7 @@ namespace CYLEDEX
             }
             catch (Exception Exc)
             {
-                int ihr = Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
-                return ihr;
+                return Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
             }
 
             return 0;           // S_OK

@@ -223,9 +223,7 @@ namespace CYLEDEX
 
             if (key != null)
             {
-                Object obj = key.GetValue("CoreRatio", 0);
-
-                bRc = 0 != (int)obj;
+                bRc = 0 != (int)key.GetValue("CoreRatio", 0);
                 key.Close();
             }
 
@@ -318,8 +316,8 @@ namespace CYLEDEX
             using (UnmanagedPointer ptrAction = new UnmanagedPointer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Guid)))))
             using (UnmanagedPointer ptrData = new UnmanagedPointer(Marshal.AllocHGlobal(Marshal.SizeOf(typeof(WINTRUST_DATA)))))
             {
-                IntPtr pAction = (IntPtr)ptrAction;
-                IntPtr pData = (IntPtr)ptrData;
+                IntPtr pAction = ptrAction;
+                IntPtr pData = ptrData;
 
                 // Marshal data structures.
                 Marshal.StructureToPtr(guidAction, pAction, false);

@@ -52,7 +52,7 @@ namespace CYLEDEX
                         // A missing Tracing key gives a null key and an exception, which leaves
                         // tracing off. DoTrace must be a DWORD, since any other type fails the
                         // cast the same way.
-                        int DoTrace = (int)key.GetValue("DoTrace", (object)0);
+                        int DoTrace = (int)key.GetValue("DoTrace", 0);
 
                         if (DoTrace != 0)
                         {

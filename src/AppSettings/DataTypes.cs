@@ -149,7 +149,7 @@ namespace CYLEDEX.AppSettings
                 switch (value.ToUpper())
                 {
                     case REG_DWORD:
-                        m_groupsetting.Value = (int)0;
+                        m_groupsetting.Value = 0;
                         break;
 
                     case REG_SZ:

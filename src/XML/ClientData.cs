@@ -297,38 +297,37 @@ namespace CYLEDEX.XML
             //AppendChild
             m_xmlDoc.AppendChild(xmlDeclaration);
 
-            XmlElement xmlClientDataNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.WGCLIENTDATA);
+            XmlElement xmlClientDataNode = m_xmlDoc.CreateElement(ClientData.Defs.WGCLIENTDATA);
             m_xmlDoc.AppendChild(xmlClientDataNode);
 
 
             //Create Groups
             if (WGClientData.Groups.Count > 0)
             {
-                XmlElement xmlItemsNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.ITEMS);
+                XmlElement xmlItemsNode = m_xmlDoc.CreateElement(ClientData.Defs.ITEMS);
                 xmlClientDataNode.AppendChild(xmlItemsNode);
 
                 foreach (string szGroupName in WGClientData.Groups.Keys)
                 {
-                    XmlElement xmlGroupNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.GROUP);
+                    XmlElement xmlGroupNode = m_xmlDoc.CreateElement(ClientData.Defs.GROUP);
 
                     foreach (string szMetaTag in WGClientData.Groups[szGroupName].Keys)
                     {
                         // Dictionary keys become element names, so a key that is not a valid XML
                         // name throws here.
-                        XmlElement xmlGroupMetaNode = (XmlElement)m_xmlDoc.CreateElement(szMetaTag);
+                        XmlElement xmlGroupMetaNode = m_xmlDoc.CreateElement(szMetaTag);
                         xmlGroupMetaNode.InnerText = WGClientData.Groups[szGroupName][szMetaTag];
                         xmlGroupNode.AppendChild(xmlGroupMetaNode);
                     }
 
                     foreach (string szItemName in WGClientData.Groups[szGroupName].Items.Keys)
                     {
-                        XmlElement xmlItemNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.ITEM);
+                        XmlElement xmlItemNode = m_xmlDoc.CreateElement(ClientData.Defs.ITEM);
 
                         foreach (string szItemMetaTag in WGClientData.Groups[szGroupName].Items[szItemName].Keys)
                         {
-                            XmlElement xmlItemMetaNode = (XmlElement)m_xmlDoc.CreateElement(szItemMetaTag);
-                            string Data = WGClientData.Groups[szGroupName].Items[szItemName][szItemMetaTag];
-                            xmlItemMetaNode.InnerText = Data;
+                            XmlElement xmlItemMetaNode = m_xmlDoc.CreateElement(szItemMetaTag);
+                            xmlItemMetaNode.InnerText = WGClientData.Groups[szGroupName].Items[szItemName][szItemMetaTag];
                             xmlItemNode.AppendChild(xmlItemMetaNode);
                         }
                         xmlGroupNode.AppendChild(xmlItemNode);
@@ -340,7 +339,7 @@ namespace CYLEDEX.XML
             //Create command node
             if (WGClientData.Commands.Count > 0)
             {
-                XmlElement xmlCommandsNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.COMMANDS);
+                XmlElement xmlCommandsNode = m_xmlDoc.CreateElement(ClientData.Defs.COMMANDS);
 
                 xmlClientDataNode.AppendChild(xmlCommandsNode);
 
@@ -368,7 +367,7 @@ namespace CYLEDEX.XML
                     }
                     if (!bFreeCommand)
                     {
-                        XmlElement xmlCommandNode = (XmlElement)m_xmlDoc.CreateElement(ClientData.Defs.COMMAND);
+                        XmlElement xmlCommandNode = m_xmlDoc.CreateElement(ClientData.Defs.COMMAND);
                         xmlCommandNode.InnerText = WGClientData.Commands[szCommandClassName];
                         xmlCommandsNode.AppendChild(xmlCommandNode);
                     }
@@ -378,7 +377,7 @@ namespace CYLEDEX.XML
             //Meta data element
             foreach (string szMetaTag in WGClientData.MetaData.Keys)
             {
-                XmlElement xmlMetaNode = (XmlElement)m_xmlDoc.CreateElement(szMetaTag);
+                XmlElement xmlMetaNode = m_xmlDoc.CreateElement(szMetaTag);
                 xmlMetaNode.InnerText = WGClientData.MetaData[szMetaTag];
                 xmlClientDataNode.AppendChild(xmlMetaNode);
             }

@@ -96,11 +96,7 @@ namespace CYLEDEX.XML
                 // Turning off the resolver keeps external DTDs and entities from being fetched.
                 xmlReader.XmlResolver = null;
 
-                Object objectDeserialized = new Object();
-
-                objectDeserialized = (T)serializer.Deserialize(xmlReader);
-
-                return (T)objectDeserialized;
+                return (T)serializer.Deserialize(xmlReader);
             }
             catch (Exception e)
             {
