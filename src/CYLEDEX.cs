@@ -67,11 +67,11 @@ namespace CYLEDEX
     [ClassInterface(ClassInterfaceType.None)]
     public class EnumeratedGroups : IEnumerated
     {
-        internal List<Group> m_WS = new List<Group>();
+        internal List<Group> m_Groups = new List<Group>();
 
         public IEnumerator GetEnumerator()
         {
-            return m_WS.GetEnumerator();
+            return m_Groups.GetEnumerator();
         }
 
         public static implicit operator List<Group>(EnumeratedGroups Enumerated)
@@ -81,12 +81,12 @@ namespace CYLEDEX
 
         public List<Group> List
         {
-            get { return m_WS; }
+            get { return m_Groups; }
         }
 
         public int Count
         {
-            get { return m_WS.Count; }
+            get { return m_Groups.Count; }
         }
 
         public object this[int index]
@@ -95,7 +95,7 @@ namespace CYLEDEX
             {
                 if (index < 0) return null;
                 if (index >= Count) return null;
-                return m_WS[index];
+                return m_Groups[index];
             }
         }
     }
@@ -106,11 +106,11 @@ namespace CYLEDEX
     [ClassInterface(ClassInterfaceType.None)]
     public class EnumeratedUsers : IEnumerated
     {
-        internal List<User> m_WS = new List<User>();
+        internal List<User> m_Users = new List<User>();
 
         public IEnumerator GetEnumerator()
         {
-            return m_WS.GetEnumerator();
+            return m_Users.GetEnumerator();
         }
 
         public static implicit operator List<User>(EnumeratedUsers Enumerated)
@@ -120,12 +120,12 @@ namespace CYLEDEX
 
         public List<User> List
         {
-            get { return m_WS; }
+            get { return m_Users; }
         }
 
         public int Count
         {
-            get { return m_WS.Count; }
+            get { return m_Users.Count; }
         }
 
         public object this[int index]
@@ -134,7 +134,7 @@ namespace CYLEDEX
             {
                 if (index < 0) return null;
                 if (index >= Count) return null;
-                return m_WS[index];
+                return m_Users[index];
             }
         }
     }
@@ -223,11 +223,11 @@ namespace CYLEDEX
     [ClassInterface(ClassInterfaceType.None)]
     public class EnumeratedUserStorage : IEnumerated
     {
-        internal List<UserStorageData> m_WS = new List<UserStorageData>();
+        internal List<UserStorageData> m_UserStorage = new List<UserStorageData>();
 
         public IEnumerator GetEnumerator()
         {
-            return m_WS.GetEnumerator();
+            return m_UserStorage.GetEnumerator();
         }
 
         public static implicit operator List<UserStorageData>(EnumeratedUserStorage Enumerated)
@@ -237,12 +237,12 @@ namespace CYLEDEX
 
         public List<UserStorageData> List
         {
-            get { return m_WS; }
+            get { return m_UserStorage; }
         }
 
         public int Count
         {
-            get { return m_WS.Count; }
+            get { return m_UserStorage.Count; }
         }
 
         public object this[int index]
@@ -251,7 +251,7 @@ namespace CYLEDEX
             {
                 if (index < 0) return null;
                 if (index >= Count) return null;
-                return m_WS[index];
+                return m_UserStorage[index];
             }
         }
     }

@@ -239,19 +239,19 @@ namespace CYLEDEX
                 // survive the round trip through _GetMachinePassword.
                 var passwd = Encoding.ASCII.GetBytes(szPassword);
                 var enc = RSA.Encrypt(passwd);
-                RegistryKey key = null;
-                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref key);
+                RegistryKey cryptKey = null;
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref cryptKey);
                 // Written before Machine, so the Machine value only ever names a GUID whose
                 // encrypted password is already stored.
-                key.SetValue(szGuid, enc);
+                cryptKey.SetValue(szGuid, enc);
                 // Wipes the plain bytes once the encrypted copy is stored; the string itself
                 // cannot be wiped.
                 Array.Clear(passwd, 0, passwd.Length);
-                RegistryKey key1 = null;
-                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key1);
+                RegistryKey clientKey = null;
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref clientKey);
                 // There is one Machine value per host. Registering again replaces it, and
                 // RegisterWorkstation allows that only for the same GUID.
-                key1.SetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE, szGuid);
+                clientKey.SetValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE, szGuid);
             }
             catch (Exception except)
             {
@@ -330,12 +330,12 @@ namespace CYLEDEX
             int hr = 0;
             try
             {
-                RegistryKey key = null;
-                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref key);
-                key.DeleteValue(szGuid);
-                RegistryKey key1 = null;
-                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref key1);
-                key1.DeleteValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE);
+                RegistryKey cryptKey = null;
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT_CRYPT, ref cryptKey);
+                cryptKey.DeleteValue(szGuid);
+                RegistryKey clientKey = null;
+                RegistrySettings.OpenRegistryKey(RegistrySettings.HKLM_CYLEDEX_CLIENT, ref clientKey);
+                clientKey.DeleteValue(RegistrySettings.HKLM_CYLEDEX_CLIENTVAL_MACHINE);
             }
             catch (Exception except)
             {
@@ -520,8 +520,8 @@ namespace CYLEDEX
                     // The cast relies on WSHttpBinding establishing a security context by default.
                     // With that switched off, the protection token parameters have a different
                     // type and this cast throws.
-                    var tmp = (SecureConversationSecurityTokenParameters)ssbe.ProtectionTokenParameters;
-                    SecurityBindingElement sbe = tmp.BootstrapSecurityBindingElement;
+                    var secureConversation = (SecureConversationSecurityTokenParameters)ssbe.ProtectionTokenParameters;
+                    SecurityBindingElement sbe = secureConversation.BootstrapSecurityBindingElement;
                     sbe.LocalClientSettings.MaxClockSkew = TimeSpan.FromMinutes(MaxClockSkew);
                     sbe.LocalServiceSettings.MaxClockSkew = TimeSpan.FromMinutes(MaxClockSkew);
                     
@@ -886,11 +886,11 @@ namespace CYLEDEX
                 {
                     if (null != m_CYLEDEXServerConnection)
                     {
-                        var ICCI = (IClientChannel)m_CYLEDEXServerConnection;
+                        var channel = (IClientChannel)m_CYLEDEXServerConnection;
                         // A channel that is already closed or closing is not closed again. The
                         // field is cleared either way.
-                        if (CommunicationState.Closed != ICCI.State &&
-                            CommunicationState.Closing != ICCI.State)
+                        if (CommunicationState.Closed != channel.State &&
+                            CommunicationState.Closing != channel.State)
                         {
                             try
                             {
@@ -899,11 +899,11 @@ namespace CYLEDEX
                                     // Close performs the orderly shutdown but throws on a faulted
                                     // channel. Abort then releases the channel without contacting
                                     // the server.
-                                    ICCI.Close();
+                                    channel.Close();
                                 }
                                 catch
                                 {
-                                    ICCI.Abort();
+                                    channel.Abort();
                                 }
                             }
                             catch (Exception except)

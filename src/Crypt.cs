@@ -17,20 +17,20 @@ namespace CYLEDEX
         /// </summary>
         public static string GenerateRandomPassword(int length)
         {
-            string base32 = "";
+            string seed = "";
 
             //build seed
-            while (base32.Length < length)
+            while (seed.Length < length)
             {
                 // Each pass appends up to 8 hex digits, so for length 10 the seed grows to at
                 // least 10 characters, usually 16 after two passes.
-                base32 = base32 + Guid.NewGuid().ToString().GetHashCode().ToString("x");
+                seed = seed + Guid.NewGuid().ToString().GetHashCode().ToString("x");
             }
 
             //if argument exceeds max, throw
-            if (length <= 0 || length > base32.Length)
+            if (length <= 0 || length > seed.Length)
             {
-                throw new ArgumentException("Length must be between 1 and " + base32.Length);
+                throw new ArgumentException("Length must be between 1 and " + seed.Length);
             }
 
             string randomPassword = "";
@@ -41,7 +41,7 @@ namespace CYLEDEX
                 // k is a running sum of seed character codes, so each output character depends on
                 // all seed characters before it. For example, seed "a1" gives k = 97, then 97 + 49
                 // = 146.
-                k += base32[j++ % base32.Length];
+                k += seed[j++ % seed.Length];
                 // With k = 97 the index is 97 % 32 = 1, which gives 'B'.
                 randomPassword += m_Base32Chars[k % m_Base32Chars.Length];
             }

@@ -21,13 +21,13 @@ namespace CYLEDEX
             Tracer.Message(string.Format("Locale = {0}", DPLocale.Locale));
             // The header is created with mustUnderstand set to false, so a service that ignores it
             // still accepts the request.
-            MessageHeader header1 = MessageHeader.CreateHeader(
+            MessageHeader header = MessageHeader.CreateHeader(
     "DPInternational",
     "http://www.nortenor.com/2010/03/cyledex",
         DPLocale,
         false);
 
-            request.Headers.Add(header1);
+            request.Headers.Add(header);
             // Null is returned because AfterReceiveReply uses no correlation state.
             return null;
         }

@@ -153,9 +153,9 @@ namespace CYLEDEX
             try
             {
                 // write directly to the base stream
-                Encoding m_encoding = new UTF8Encoding();
-                byte[] temp = m_encoding.GetBytes(value);
-                op(temp, 0, temp.Length);
+                Encoding encoding = new UTF8Encoding();
+                byte[] data = encoding.GetBytes(value);
+                op(data, 0, data.Length);
             }
             catch
             {
@@ -225,17 +225,17 @@ namespace CYLEDEX
         {
             DateTime value = DateTime.Now;
             CultureInfo culture = CultureInfo.InvariantCulture;
-            Encoding m_encoding = new UTF8Encoding();
+            Encoding encoding = new UTF8Encoding();
 
             // m_lastTimeStamp starts at DateTime.MinValue, so the first entry after opening always
             // gets a day record and then a time record.
             if (value.Date != m_lastTimeStamp.Date)
             {
                 string format = String.Format("t{0}", value.ToString(@"MM\/dd\/yy", culture));
-                byte[] temp = m_encoding.GetBytes(format);
+                byte[] data = encoding.GetBytes(format);
                 // base.Write is passed rather than this.Write, so these records bypass the
                 // override and are not stamped and framed a second time.
-                WritePrefixedData(base.Write, temp, 0, temp.Length);
+                WritePrefixedData(base.Write, data, 0, data.Length);
             }
 
             // A time record follows whenever the clock has moved since the last entry, so nearly
@@ -243,8 +243,8 @@ namespace CYLEDEX
             if (value.TimeOfDay != m_lastTimeStamp.TimeOfDay)
             {
                 string format = String.Format("T{0}", value.ToString(@"HH\:mm\:ss.fff", culture));
-                byte[] temp = m_encoding.GetBytes(format);
-                WritePrefixedData(base.Write, temp, 0, temp.Length);
+                byte[] data = encoding.GetBytes(format);
+                WritePrefixedData(base.Write, data, 0, data.Length);
             }
 
             m_lastTimeStamp = value;
@@ -333,9 +333,9 @@ namespace CYLEDEX
                 // record; the first Write after it adds day and time records.
                 CultureInfo culture = CultureInfo.InvariantCulture;
                 string format = String.Format("N{0}", value.ToString(@"MM-dd-yy", culture));
-                Encoding m_encoding = new UTF8Encoding();
-                byte[] temp = m_encoding.GetBytes(format);
-                WritePrefixedData(base.Write, temp, 0, temp.Length);
+                Encoding encoding = new UTF8Encoding();
+                byte[] data = encoding.GetBytes(format);
+                WritePrefixedData(base.Write, data, 0, data.Length);
             }
         }
 
