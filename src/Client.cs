@@ -87,7 +87,7 @@ namespace CYLEDEX
         /// Tries to repair the channel after a call threw. A new channel is made when the old one
         /// is faulted or aborted, or when the last successful call is at least 3 minutes old, which
         /// matches the send and receive timeouts of the HTTP binding. The result tells _Try what to
-        /// do next: ERROR_TIMEOUT means retry, any other value means give up with that code.
+        /// do next: E_TIMEOUT means retry, any other value means give up with that code.
         /// </summary>
         private int _RestoreChannelOnException (Exception Error)
         {
@@ -124,7 +124,7 @@ namespace CYLEDEX
                 return Errors.ParseException(except);
             }
             // Any other failure is not repaired. Its code goes back to _Try, which stops retrying
-            // unless the code is ERROR_TIMEOUT.
+            // unless the code is E_TIMEOUT.
             return Errors.ParseException(Error);
         }
 
@@ -702,7 +702,7 @@ namespace CYLEDEX
                             return hr;
                         // S_OK leaves the switch with the heartbeat flag still cleared by
                         // AbortSession, so the method ends with E_FAIL.
-                        case 0 /* S_OK */:
+                        case ErrorCodes.S_SUCCESS:
                             // this is an unexpected return code
                             Tracer.Message("Unexpected return code (S_OK).");
                             break;

@@ -31,8 +31,8 @@ namespace CYLEDEX
             // failure, so a code such as 2 fails here.
             switch (iErrorCode)
             {
-                case 0:                 // ERROR_SUCCESS (Windows)
-                case 1:                 // S_FALSE (Windows)
+                case ErrorCodes.S_SUCCESS:
+                case ErrorCodes.S_FALSE:
                     return false;
 
                 default:

@@ -21,7 +21,7 @@ namespace CYLEDEX
             {
                 Guid guidParam = new Guid(szGuid);
                 szGuid = guidParam.ToString();
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
             }
             catch { }
 
@@ -43,7 +43,7 @@ namespace CYLEDEX
             if (szValue.Length == 0)
                 return ErrorCodes.E_INVALIDARG;
 
-            return 0;       // S_OK
+            return ErrorCodes.S_SUCCESS;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace CYLEDEX
             catch { NewRegKey = null; }
 
             if (null != NewRegKey)
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
 
             try
             {
@@ -71,7 +71,7 @@ namespace CYLEDEX
             }
             
             if (null != NewRegKey)
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
 
             // Reached only if CreateSubKey returns null without throwing.
             return ErrorCodes.E_UNEXPECTED;
@@ -97,7 +97,7 @@ namespace CYLEDEX
             catch { NewRegKey = null; }
             
             if (null != NewRegKey)
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
 
             try
             {
@@ -109,7 +109,7 @@ namespace CYLEDEX
             }
 
             if (null != NewRegKey)
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
 
             return ErrorCodes.E_UNEXPECTED;
         }
@@ -131,7 +131,7 @@ namespace CYLEDEX
             if (null != SubRegKey)
             {
                 SubRegKey.Close();
-                return 0;       // S_OK
+                return ErrorCodes.S_SUCCESS;
             }
 
             return ErrorCodes.E_UNEXPECTED;
@@ -152,7 +152,7 @@ namespace CYLEDEX
                 return Errors.ParseException(Exc, MethodBase.GetCurrentMethod());
             }
 
-            return 0;           // S_OK
+            return ErrorCodes.S_SUCCESS;
         }
     }
 }

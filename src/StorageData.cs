@@ -220,7 +220,7 @@ namespace CYLEDEX
 				catch
 				{
 				}
-			return (0);   // OK
+			return (ErrorCodes.S_SUCCESS);
 			}
 			catch
 			{
@@ -265,7 +265,7 @@ namespace CYLEDEX
 				catch
 				{
 				}
-			return (0);   // OK
+			return (ErrorCodes.S_SUCCESS);
 			}
 			catch
 			{
